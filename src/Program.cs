@@ -6,6 +6,10 @@ namespace NetRobotApi
     public class RobotApi
     {
         private static string getcode;
+        static RobotApi()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
         public static string get(string url, string bianma)
         {
             System.Net.HttpWebRequest httpWebRequest = System.Net.WebRequest.Create(url) as System.Net.HttpWebRequest;
@@ -171,7 +175,7 @@ namespace NetRobotApi
            string name1 = System.Web.HttpUtility.UrlEncode(str1, Encoding.GetEncoding("gb2312"));
            string url = "http://api.liqwei.com/security/?encode=" + name + "&key=" + name1;
            get(url, "gb2312");
-           getcode = "您好，您要查询的“" + str +"”的异或后 base64 解密值为：\n"+ getcode;
+           getcode = "您好，您要查询的“" + str +"”的异或后 base64 加密值为：\n"+ getcode;
            return getcode;
        }
        public static string decode(string str, string str1)
