@@ -34,7 +34,7 @@ namespace NetRobotApi
             string end = "</table>";
             int begin1 = getcode.IndexOf(begin) + begin.Length;
             int end1 = getcode.IndexOf(end);
-            string getcode1 = getcode.Substring(begin1, end1 - begin1);
+            string getcode1 = begin1 < begin.Length || end1 < begin1 ? getcode : getcode.Substring(begin1, end1 - begin1);
             getcode = getcode1.Replace("\r", "").Replace("<tr>", "").Replace("<th>", "").Replace("</th>", "").Replace("</td>", "\n").Replace("</tr>", "").Replace("<td>", "");
             return getcode;
         }
@@ -46,7 +46,7 @@ namespace NetRobotApi
             string end = "部分或全部现为：";
             int begin1 = getcode.IndexOf(begin) + begin.Length;
             int end1 = getcode.IndexOf(end);
-            string getcode1 = getcode.Substring(begin1, end1 - begin1);
+            string getcode1 = begin1 < begin.Length || end1 < begin1 ? "" : getcode.Substring(begin1, end1 - begin1);
             getcode1 = getcode1.Replace("\r\n", "").Replace("&nbsp;", "").Replace("</td>", "").Replace("<td class=\"tdc2\">", "").Replace("</tr>", "").Replace("<tr>", "")
                 .Replace("<td class=\"tdc3\" align=\"right\">", "\n").Replace("<td class=\"tdc3\" valign=\"top\" align=\"right\">", "\n").Replace("<br/>", "").Replace("<font class=\"red\">", "\n").Replace("</font>", "");
             if (getcode1 != "")
@@ -64,7 +64,7 @@ namespace NetRobotApi
            string end = "<td align=middle bgColor=#6699cc class=tdc1 height=24>";
            int begin1= getcode.IndexOf(begin) + begin.Length;
            int end1 = getcode.IndexOf(end);
-           string getcode1 = getcode.Substring(begin1, end1 - begin1);
+           string getcode1 = begin1 < begin.Length || end1 < begin1 ? "" : getcode.Substring(begin1, end1 - begin1);
            getcode1 = getcode1.Replace("\t", "").Replace("</td>", "").Replace("</form>", "").Replace("</tr>", "").Replace("</table>", "").Replace("<tr>", "")
                .Replace("<br/>","").Replace("<table border=1 borderColor=#3366cc cellPadding=4 style=\"BORDER-COLLAPSE: collapse\" width=520>", "").Replace("\r\n","");
            if (getcode1 != "")
@@ -128,14 +128,16 @@ namespace NetRobotApi
        }
        public static string chat(string msg)
        {
-           string url = "http://robot.clubv.cn/Interface/XiaoI/?msg=" + msg;
+           string name = System.Web.HttpUtility.UrlEncode(msg, Encoding.GetEncoding("utf-8"));
+           string url = "http://robot.clubv.cn/Interface/XiaoI/?msg=" + name;
            get(url, "utf-8");
            getcode = getcode.Replace(" ", string.Empty).Replace("\\r", "\r").Replace("小i", "小X");
            return getcode;
        }
        public static string Md5(string msg)
        {
-           string url = "http://api.liqwei.com/security/?md5=" + msg;
+           string name = System.Web.HttpUtility.UrlEncode(msg, Encoding.GetEncoding("utf-8"));
+           string url = "http://api.liqwei.com/security/?md5=" + name;
            get(url, "utf-8");
            getcode = "您好，您要查询的“" + msg + "”的MD5值为：\n" + getcode;
            return getcode;
@@ -164,7 +166,8 @@ namespace NetRobotApi
        }
        public static string debase64(string msg)
        {
-           string url = "http://api.liqwei.com/security/?base64decode=" + msg;
+           string name = System.Web.HttpUtility.UrlEncode(msg, Encoding.GetEncoding("gb2312"));
+           string url = "http://api.liqwei.com/security/?base64decode=" + name;
            get(url, "gb2312");
            getcode = "您好，您要查询的“" + msg + "”的base64 解密值为：\n" + getcode;
            return getcode;
@@ -244,7 +247,7 @@ namespace NetRobotApi
        }
        public static string YZQQ(string Sender, string Filtration) 
        {
-           System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(Filtration, System.Text.RegularExpressions.Regex.Escape(Sender + ","),
+           System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(Filtration, "(^|,)" + System.Text.RegularExpressions.Regex.Escape(Sender + ","),
                System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
            if (match.Success)
            {
@@ -259,7 +262,7 @@ namespace NetRobotApi
        }
        public static string YZrobot(string RobotQQ, string QQ) 
        {
-           System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(QQ, System.Text.RegularExpressions.Regex.Escape(RobotQQ + ","),
+           System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(QQ, "(^|,)" + System.Text.RegularExpressions.Regex.Escape(RobotQQ + ","),
             System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
            if (match.Success)
            {

@@ -121,7 +121,7 @@ namespace WebApiStub
             if (q["base64encode"] != null)
                 return Convert.ToBase64String(Gb2312.GetBytes(q["base64encode"]));
             if (q["base64decode"] != null)
-                return Gb2312.GetString(Convert.FromBase64String(q["base64decode"].Replace(' ', '+')));
+                return Gb2312.GetString(Convert.FromBase64String(q["base64decode"]));
             if (q["encode"] != null)
                 return Convert.ToBase64String(Xor(Gb2312.GetBytes(q["encode"]), Gb2312.GetBytes(q["key"])));
             if (q["decode"] != null)

@@ -79,6 +79,7 @@ namespace NetRobotApi.Tests
         {
             Assert.Equal("您好，您要查询的“你好”的base64 加密值为：\nxOO6ww==", RobotApi.enbase64("你好"));
             Assert.Equal("您好，您要查询的“xOO6ww==”的base64 解密值为：\n你好", RobotApi.debase64("xOO6ww=="));
+            Assert.Equal("您好，您要查询的“1tC5+g==”的base64 解密值为：\n中国", RobotApi.debase64("1tC5+g=="));
         }
 
         [Fact]
