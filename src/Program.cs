@@ -251,13 +251,11 @@ namespace NetRobotApi
                System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
            if (match.Success)
            {
-               string qq = "T";
-               return qq;
+               return "T";
            }
            else
            {
-               string qq = "F";
-               return qq;
+               return "F";
            }
        }
        public static string YZrobot(string RobotQQ, string QQ) 
@@ -266,13 +264,11 @@ namespace NetRobotApi
             System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
            if (match.Success)
            {
-               string qq = "T";
-               return qq;
+               return "T";
            }
            else
            {
-               string qq = "F";
-               return qq;
+               return "F";
            }
        }     
     }
